@@ -854,7 +854,7 @@ public class GamePlayOnet : MonoBehaviour
             }
         }
 
-        return false;
+        return totalCount == 0;
     }
     Vector2 CheckingOneItemHasPath(Vector2 p1)
     {
