@@ -219,7 +219,7 @@ public class OnetScene
                 for (int y = 1; y <= level.col; y++)
                 {
                     ItemScript tile = tiles.FirstOrDefault(t => t.GetPos().x == x && t.GetPos().y == y);
-                    row += tile == null ? "   ." : (tile.name + (tile.isSelected ? "*" : tile.isBlinking ? "!" : " ")).PadLeft(4);
+                    row += tile == null ? "  . " : (tile.name + (tile.isSelected ? "*" : tile.isBlinking ? "!" : " ")).PadLeft(4);
                 }
                 lines.Add(row);
             }

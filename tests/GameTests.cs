@@ -49,6 +49,11 @@ public class GameTests
         return scene.game.listItems.GetComponentsInChildren<ItemScript>();
     }
 
+    static string Layout(OnetScene scene)
+    {
+        return string.Join(" ", Tiles(scene).Select(t => t.GetPos().x + "," + t.GetPos().y + ":" + t.name).OrderBy(t => t));
+    }
+
     static int PathPieces(OnetScene scene)
     {
         return scene.game.listItems.GetComponentsInChildren<UISprite>().Count(s => s.GetComponent<ItemScript>() == null);
@@ -78,7 +83,7 @@ public class GameTests
             Assert.False(scene.game.loadingWindow.activeSelf);
             Assert.True(hud.hudWindow.activeSelf);
             Assert.Equal(16, tiles.Select(t => t.GetPos()).Distinct().Count());
-            Assert.All(tiles, t => Assert.InRange(t.GetPos().x * t.GetPos().y, 1, 16));
+            Assert.All(tiles, t => Assert.True(t.GetPos().x >= 1 && t.GetPos().x <= 4 && t.GetPos().y >= 1 && t.GetPos().y <= 4));
             Assert.All(tiles.GroupBy(t => t.name), kind => Assert.Equal(0, kind.Count() % 2));
             Assert.Equal(mode == 0 ? 2 : 4, tiles.Max(t => int.Parse(t.name)));
             Assert.Equal(new[] { "1", mode == 0 ? "Easy" : "Hard", "0", "3", "3" }, new[] { hud.txtlevel, hud.lblMode, hud.txtscore, hud.txtsearch, hud.txtswap }.Select(l => l.text));
@@ -339,13 +344,14 @@ public class GameTests
         scene.game.BtnClickPause();
         scene.Wait(0);
         float time = scene.game.hudGame.timeLine.value;
-        string board = string.Join(" ", Tiles(scene).Select(t => t.GetPos().x + "," + t.GetPos().y + ":" + t.name).OrderBy(t => t));
+        string board = Layout(scene);
 
         Engine.Reset();
+        PlayerPrefs.filePath = prefsFile;
         scene = OnetScene.Build();
         scene.Wait(LOADED);
         HUDGame hud = scene.game.hudGame;
-        Assert.Equal(board, string.Join(" ", Tiles(scene).Select(t => t.GetPos().x + "," + t.GetPos().y + ":" + t.name).OrderBy(t => t)));
+        Assert.Equal(board, Layout(scene));
         Assert.Equal(new[] { "2", "40", "3", "3" }, new[] { hud.txtlevel, hud.txtscore, hud.txtsearch, hud.txtswap }.Select(l => l.text));
         Assert.Equal(time, hud.timeLine.value, 0.005);
     }
