@@ -195,7 +195,7 @@ public class GamePlayOnet : MonoBehaviour
                 curType = curLevel.map[x][y];
                 if (curType == DEFAULT_MIN) continue;
 
-                GameObject newObj = (GameObject)Instantiate(items.itemPrefab, transform.position, Quaternion.identity) as GameObject;
+                GameObject newObj = (GameObject)Instantiate(items.itemPrefab, transform.position, Quaternion.identity);
                 newObj.name = "" + curLevel.map[x][y];
                 newObj.transform.parent = listItems;
                 newObj.transform.localPosition = new Vector3(baseX + (y * CellWidth), baseY + (x * CellHeight), 0);
@@ -431,7 +431,7 @@ public class GamePlayOnet : MonoBehaviour
         hudGame.score += addScore;
         hudGame.scoreText.ShowEffect("+" + addScore, (firstItem.transform.localPosition + nextItem.transform.localPosition) / 2);
         if (items.listNames.Length > 0)
-            hudGame.lblNameItem.ShowEffect("" + items.listNames[int.Parse(firstItem.name)], Vector3.zero);
+            hudGame.lblNameItem.ShowEffect(items.listNames[int.Parse(firstItem.name)], Vector3.zero);
 
         timeLastAdScore = Time.time;
 
@@ -1552,7 +1552,7 @@ public class GamePlayOnet : MonoBehaviour
                 Vector3 pos1 = new Vector3(baseX + (pathResult[i].y * CellWidth), baseY + (pathResult[i].x * CellHeight));
                 Vector3 pos2 = new Vector3(baseX + (pathResult[i + 1].y * CellWidth), baseY + (pathResult[i + 1].x * CellHeight));
 
-                GameObject point1 = (GameObject)Instantiate(pointPrefab, transform.position, Quaternion.identity) as GameObject;
+                GameObject point1 = (GameObject)Instantiate(pointPrefab, transform.position, Quaternion.identity);
                 point1.transform.parent = listItems.transform;
                 point1.transform.localPosition = pos1;
                 UISprite sp = point1.GetComponent<UISprite>();
@@ -1566,7 +1566,7 @@ public class GamePlayOnet : MonoBehaviour
                     sp.spriteName = firstItem.GetComponent<UISprite>().spriteName;
                 }
 
-                GameObject point2 = (GameObject)Instantiate(pointPrefab, transform.position, Quaternion.identity) as GameObject;
+                GameObject point2 = (GameObject)Instantiate(pointPrefab, transform.position, Quaternion.identity);
                 point2.transform.parent = listItems.transform;
                 point2.transform.localPosition = pos2;
                 sp = point2.GetComponent<UISprite>();
@@ -1580,7 +1580,7 @@ public class GamePlayOnet : MonoBehaviour
                     sp.spriteName = firstItem.GetComponent<UISprite>().spriteName;
                 }
 
-                GameObject path = (GameObject)Instantiate(pathPrefab, transform.position, Quaternion.identity) as GameObject;
+                GameObject path = (GameObject)Instantiate(pathPrefab, transform.position, Quaternion.identity);
                 path.transform.parent = listItems.transform;
                 sp = path.GetComponent<UISprite>();
                 path.transform.localPosition = (pos1 + pos2) / 2;
