@@ -36,7 +36,7 @@ public class GamePlayOnet : MonoBehaviour
     bool isPause = false;
     bool isLoading = false;
     bool isLoadAds = false;
-    float timeLastAdScore = 0;
+    float timeLastAddScore = 0;
 
     GameObject firstItem, nextItem;
     float CellWidth = 100;
@@ -415,7 +415,7 @@ public class GamePlayOnet : MonoBehaviour
     {
         lastTimeSwap = Time.deltaTime;
 
-        float distTime = Time.time - timeLastAdScore;
+        float distTime = Time.time - timeLastAddScore;
         if (distTime < 2)
         {
             //IF ANSWER QUICK THEN BONNUSSCORE+
@@ -433,7 +433,7 @@ public class GamePlayOnet : MonoBehaviour
         if (items.listNames.Length > 0)
             hudGame.lblNameItem.ShowEffect(items.listNames[int.Parse(firstItem.name)], Vector3.zero);
 
-        timeLastAdScore = Time.time;
+        timeLastAddScore = Time.time;
 
         firstItem.GetComponent<ItemScript>().DestroyMe();
         nextItem.GetComponent<ItemScript>().DestroyMe();
