@@ -222,7 +222,7 @@ public class GamePlayOnet : MonoBehaviour
     {
         int x, y;
         int fillNum = 0;
-        int auToIdUnlock = curLevel.unlockItem;
+        int maxUnlockType = curLevel.unlockItem;
 
         curLevel.map = new int[curLevel.row][];
 
@@ -252,7 +252,7 @@ public class GamePlayOnet : MonoBehaviour
                 }
 
                 //USING ONLY ITEM UNLOCK
-                if (fillNum >= auToIdUnlock)
+                if (fillNum >= maxUnlockType)
                 {
                     fillNum = 0;
                 }
