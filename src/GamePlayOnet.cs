@@ -1195,11 +1195,11 @@ public class GamePlayOnet : MonoBehaviour
     /// <param name="y1">First point at y.</param>
     /// <param name="y2">Second point at x.</param>
     /// <param name="x">Position x.</param>
-    bool checkLineX(int y1, int y2, int x, bool isNote = false)
+    bool checkLineX(int y1, int y2, int x, bool isExcludeEnds = false)
     {
         //Vẽ đường ngang
         //O - -
-        if (y1 == y2 && !isNote)
+        if (y1 == y2 && !isExcludeEnds)
         {
             if (curLevel.map[x][y1] > -1) return false;
             return true;
@@ -1208,7 +1208,7 @@ public class GamePlayOnet : MonoBehaviour
         int min = Math.Min(y1, y2);
         int max = Math.Max(y1, y2);
 
-        if (isNote)
+        if (isExcludeEnds)
         {
             min += 1;
             max -= 1;
@@ -1220,10 +1220,10 @@ public class GamePlayOnet : MonoBehaviour
         }
         return true;
     }
-    bool checkLineY(int x1, int x2, int y, bool isNote = false)
+    bool checkLineY(int x1, int x2, int y, bool isExcludeEnds = false)
     {
         //Vẽ đường dọc
-        if (x1 == x2 && !isNote)
+        if (x1 == x2 && !isExcludeEnds)
         {
             if (curLevel.map[x1][y] > -1) return false;
             return true;
@@ -1232,7 +1232,7 @@ public class GamePlayOnet : MonoBehaviour
         int min = Math.Min(x1, x2);
         int max = Math.Max(x1, x2);
 
-        if (isNote)
+        if (isExcludeEnds)
         {
             min += 1;
             max -= 1;
