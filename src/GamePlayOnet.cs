@@ -235,13 +235,13 @@ public class GamePlayOnet : MonoBehaviour
             {
                 if (isDefault)
                 {
-                    curLevel.map[x][y] = -1;
+                    curLevel.map[x][y] = DEFAULT_MIN;
                     continue;
                 }
 
                 if (x == 0 || y == 0 || x == curLevel.row - 1 || y == curLevel.col - 1)
                 {
-                    curLevel.map[x][y] = -1;
+                    curLevel.map[x][y] = DEFAULT_MIN;
                 }
                 else if (y + 1 < curLevel.col - 1)
                 {
@@ -826,7 +826,7 @@ public class GamePlayOnet : MonoBehaviour
     bool IsSearchAllItem(bool isShowSelection = true)
     {
         int x, y;
-        int curType = -1;
+        int curType = DEFAULT_MIN;
 
         int totalCount = 0;
         for (x = 0; x < curLevel.row; x++)
@@ -1201,7 +1201,7 @@ public class GamePlayOnet : MonoBehaviour
         //O - -
         if (y1 == y2 && !isExcludeEnds)
         {
-            if (curLevel.map[x][y1] > -1) return false;
+            if (curLevel.map[x][y1] > DEFAULT_MIN) return false;
             return true;
         }
 
@@ -1216,7 +1216,7 @@ public class GamePlayOnet : MonoBehaviour
 
         for (int y = min; y <= max; y++)
         {
-            if (curLevel.map[x][y] > -1) return false;
+            if (curLevel.map[x][y] > DEFAULT_MIN) return false;
         }
         return true;
     }
@@ -1225,7 +1225,7 @@ public class GamePlayOnet : MonoBehaviour
         //Vẽ đường dọc
         if (x1 == x2 && !isExcludeEnds)
         {
-            if (curLevel.map[x1][y] > -1) return false;
+            if (curLevel.map[x1][y] > DEFAULT_MIN) return false;
             return true;
         }
 
@@ -1240,7 +1240,7 @@ public class GamePlayOnet : MonoBehaviour
 
         for (int x = min; x <= max; x++)
         {
-            if (curLevel.map[x][y] > -1) return false;
+            if (curLevel.map[x][y] > DEFAULT_MIN) return false;
         }
         return true;
     }
